@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
+using System.Text;
+using System.Text.RegularExpressions;
 
 using Microsoft.VisualC;
 
@@ -25,6 +28,20 @@ unsafe public partial class CodeMeasureApp : IDisposable
         // stay allocated until Dispose.
         CrypKey_ErrString = (sbyte*) Module1.malloc(101);
     }
+
+    /* Limits */
+    public const int MAXVERSIONS = 100;      /* versions compared at once */
+    public const int MAXFILETYPES = 20;      /* file types */
+    public const int MAXFILES = 10000;       /* files of one version */
+    public const int MAXPATH = 260;          /* characters of a file path */
+    public const int MAXRECLEN = 1024;       /* bytes of a line buffer */
+    public const int MAXLINES = 100000;      /* lines of code of one file */
+    public const int MAXPAIRINGS = 1000000;  /* pairings that MatrixCalc may try */
+
+    /* Column names of CLOC_array, in order */
+    public static readonly string[] CLOC_columns = { "Base files", "Files", "New files", "Base LOC", "LOC", "CLOC",
+        "New file LOC", "Deleted files", "Continuing files", "Modified continuing files", "Continuing LOC",
+        "Unmod continuing LOC", "Modified continuing LOC", "Unmod continuing files" };
 
     /* Public variable */
     public sbyte **VersionDirList;
@@ -130,6 +147,311 @@ unsafe public partial class CodeMeasureApp : IDisposable
         // The status is kept in StatusValue so it can be read after the call.
         StatusValue = Status;
         return Status;
+    }
+
+    /* Routine to add the files directly in a directory whose names match a file type to the file list
+     * and count their lines */
+    public unsafe int ComputeFiles2(sbyte *SearchDirectory, sbyte **FileTypeArray, int NumFileTypes, bool IgnoreWhitespace,
+                                    sbyte **SubdirList, int *NumSubdirs, int *Input2_Count, int *Input1_Count)
+    {
+        int i, Status, NumLines;
+        string[] FileNames = Directory.GetFiles(new string(SearchDirectory));
+
+        Array.Sort(FileNames, StringComparer.Ordinal);
+        foreach (string FileName in FileNames)
+        {
+            /* A file type is a wildcard pattern such as *.c, matched whatever the case */
+            for (i = 0; i < NumFileTypes; i++)
+                if (Regex.IsMatch(Path.GetFileName(FileName), "^" + Regex.Escape(new string(FileTypeArray[i])).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase))
+                    break;
+            if (i == NumFileTypes) continue;
+            if (*NumSubdirs == MAXFILES) return 30;
+            if (FileName.Length > MAXPATH) return 21;
+            SubdirList[*NumSubdirs] = convert_string_to_char(FileName);
+            if (SubdirList[*NumSubdirs] == null) return 18;
+            (*NumSubdirs)++;
+            Status = ReadSourceLines(SubdirList[*NumSubdirs - 1], IgnoreWhitespace, null, &NumLines, Input2_Count != null ? 5 : 16);
+            if (Status != 0) return Status;
+            if (Input2_Count != null) *Input2_Count += NumLines;
+            if (Input1_Count != null) *Input1_Count += NumLines;
+        }
+        return 0;
+    }
+
+    /* Routine to read the lines of code of a source file. Unless Lines is null, it receives a malloc'd
+     * copy of each line and must hold MAXLINES entries. A file that cannot be opened gives OpenError,
+     * one that cannot be read OpenError + 1. */
+    unsafe public int ReadSourceLines(sbyte *FileName, bool IgnoreWhitespace, sbyte **Lines, int *NumLines, int OpenError)
+    {
+        sbyte *Buffer = stackalloc sbyte[MAXRECLEN];
+        sbyte *Whitespace = stackalloc sbyte[] { (sbyte)' ', (sbyte)'\t', (sbyte)'\v', (sbyte)'\f', 0 };
+        sbyte *Line;
+        int Status = 0;
+        _iobuf *TextFile = Module1.fopen(FileName, "r");
+
+        *NumLines = 0;
+        if (TextFile == null) return OpenError;
+        while (Status == 0 && Module1.feof(TextFile) == 0)
+        {
+            Line = fgetString(Buffer, MAXRECLEN, TextFile);
+            if (Module1.ferror(TextFile) != 0)
+            {
+                Status = OpenError + 1;
+                break;
+            }
+            if (IgnoreWhitespace)
+            {
+                /* Leading and trailing whitespace is dropped, and a blank line is no line of code */
+                while (*Line == ' ' || *Line == '\t' || *Line == '\v' || *Line == '\f') Line++;
+                rtrimstr(Line, Whitespace);
+            }
+            /* The empty string read at the end of the file is no line either */
+            if (*Line == 0 && (IgnoreWhitespace || Module1.feof(TextFile) != 0)) continue;
+            if (*NumLines == MAXLINES)
+            {
+                Status = 31;
+                break;
+            }
+            if (Lines != null) Lines[*NumLines] = convert_string_to_char(new string(Line));
+            (*NumLines)++;
+        }
+        Module1.fclose(TextFile);
+        return Status;
+    }
+
+    /* Routine to count the lines of a file that continue from a base file: the lines that
+     * FindSortedLine finds among the base file's sorted lines */
+    unsafe public int CountContinuingLines(sbyte *BaseFile, sbyte *FileName, int *BaseLines, int *FileLines, int *ContLines)
+    {
+        int i, Status;
+        sbyte *DummyString = stackalloc sbyte[MAXRECLEN];
+        sbyte **Input1_File = (sbyte**) Module1.malloc((uint)(MAXLINES * sizeof(sbyte*)));
+        sbyte **Input2_File = (sbyte**) Module1.malloc((uint)(MAXLINES * sizeof(sbyte*)));
+
+        *FileLines = *ContLines = 0;
+        Status = ReadSourceLines(BaseFile, true, Input1_File, BaseLines, 16);
+        if (Status == 0) Status = ReadSourceLines(FileName, true, Input2_File, FileLines, 5);
+        if (Status == 0)
+        {
+            sortStringArray(Input1_File, *BaseLines, true, DummyString);
+            for (i = 0; i < *FileLines; i++)
+                if (FindSortedLine(Input2_File[i], Input1_File, *BaseLines, true, DummyString) >= 0) (*ContLines)++;
+        }
+        freeStringArray(Input1_File, *BaseLines);
+        freeStringArray(Input2_File, *FileLines);
+        Module1.free((void*)Input1_File);
+        Module1.free((void*)Input2_File);
+        return Status;
+    }
+
+    /* Routine to compare each version with its base, the first version or the previous one, filling
+     * one row of CLOC_array a version. It returns 0 or an error code. */
+    unsafe public int CompareVersions(bool CompareToFirst)
+    {
+        int i, Status;
+
+        CLOC_array = new int[NumVersions, 14];
+        NumCompletedVersions = 0;
+        for (i = 0; i < NumVersions; i++)
+        {
+            /* The first version is compared with itself */
+            Status = CompareVersion(i, (CompareToFirst || i == 0) ? 0 : i - 1);
+            if (Status != 0) return Status;
+            NumCompletedVersions++;
+        }
+        return 0;
+    }
+
+    /* Routine to list the files of a version, in its subdirectories too when SubdirList says so */
+    unsafe private int ListVersionFiles(int Version, sbyte **FileList, int *NumFiles, int *Input2_Count, int *Input1_Count)
+    {
+        int Status = ComputeFiles(VersionDirList[Version], FileTypeArray, NumFileTypes, true, FileList, NumFiles, Input2_Count, Input1_Count);
+        if (Status != 0 || !SubdirList[Version]) return Status;
+
+        string[] Directories = Directory.GetDirectories(new string(VersionDirList[Version]), "*", SearchOption.AllDirectories);
+        Array.Sort(Directories, StringComparer.Ordinal);
+        foreach (string DirectoryName in Directories)
+        {
+            sbyte *SearchDirectory = convert_string_to_char(DirectoryName);
+            Status = ComputeFiles2(SearchDirectory, FileTypeArray, NumFileTypes, true, FileList, NumFiles, Input2_Count, Input1_Count);
+            Module1.free((void*)SearchDirectory);
+            if (Status != 0) break;
+        }
+        return Status;
+    }
+
+    /* Routine to compare one version with its base and fill the version's row of CLOC_array */
+    unsafe private int CompareVersion(int Version, int Base)
+    {
+        int NumBase = 0, NumFiles = 0, BaseLOC = 0, LOC = 0, BaseLines, FileLines, ContLines, Changed, j, Status;
+        sbyte **BaseList = (sbyte**) Module1.malloc((uint)(MAXFILES * sizeof(sbyte*)));
+        sbyte **FileList = (sbyte**) Module1.malloc((uint)(MAXFILES * sizeof(sbyte*)));
+        int[] Partner = null;
+
+        ContLineArray = (int*) Module1.malloc((uint)(MAXFILES * sizeof(int)));
+        for (j = 0; j < 14; j++) CLOC_array[Version, j] = 0;
+        Status = ListVersionFiles(Base, BaseList, &NumBase, null, &BaseLOC);
+        if (Status == 0) Status = ListVersionFiles(Version, FileList, &NumFiles, &LOC, null);
+        if (Status == 0)
+        {
+            Partner = new int[NumFiles];
+            Status = PairFiles(Version, Base, BaseList, NumBase, FileList, NumFiles, Partner);
+        }
+        for (j = 0; Status == 0 && j < NumFiles; j++)
+        {
+            ContLineArray[j] = 0;
+            if (Partner[j] < 0)
+            {   /* A new file */
+                Status = ReadSourceLines(FileList[j], true, null, &FileLines, 5);
+                CLOC_array[Version, 2]++;
+                CLOC_array[Version, 6] += FileLines;
+                continue;
+            }
+            Status = CountContinuingLines(BaseList[Partner[j]], FileList[j], &BaseLines, &FileLines, &ContLines);
+            ContLineArray[j] = ContLines;
+            CLOC_array[Version, 8]++;
+            CLOC_array[Version, 10] += ContLines;
+            /* Changed lines: the file's lines that do not continue, and the base lines that are gone */
+            Changed = (FileLines - ContLines) + Math.Max(BaseLines - ContLines, 0);
+            if (Changed <= MaxLinesChanged && Changed * 100 <= MaxPercentChanged * Math.Max(FileLines, BaseLines))
+            {   /* An unmodified pair */
+                CLOC_array[Version, 13]++;
+                CLOC_array[Version, 11] += FileLines;
+            }
+            else
+            {
+                CLOC_array[Version, 9]++;
+                CLOC_array[Version, 12] += FileLines;
+            }
+        }
+        CLOC_array[Version, 0] = NumBase;
+        CLOC_array[Version, 1] = NumFiles;
+        CLOC_array[Version, 3] = BaseLOC;
+        CLOC_array[Version, 4] = LOC;
+        CLOC_array[Version, 5] = LOC - CLOC_array[Version, 10];
+        CLOC_array[Version, 7] = NumBase - CLOC_array[Version, 8];
+
+        freeStringArray(BaseList, NumBase);
+        freeStringArray(FileList, NumFiles);
+        Module1.free((void*)BaseList);
+        Module1.free((void*)FileList);
+        Module1.free((void*)ContLineArray);
+        ContLineArray = null;
+        return Status;
+    }
+
+    /* Routine to pair the files of a version with the base files: by relative path first, then the
+     * files left on both sides of a directory by content. Partner receives the base file of each file,
+     * or -1. */
+    unsafe private int PairFiles(int Version, int Base, sbyte **BaseList, int NumBase, sbyte **FileList, int NumFiles, int[] Partner)
+    {
+        int j, k;
+        char[] Separators = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
+        string[] BasePaths = new string[NumBase], FilePaths = new string[NumFiles];
+        bool[] BasePaired = new bool[NumBase];
+        Dictionary<string, int> BaseIndex = new Dictionary<string, int>();
+        int BaseRoot = new string(VersionDirList[Base]).Length, FileRoot = new string(VersionDirList[Version]).Length;
+
+        for (k = 0; k < NumBase; k++)
+        {
+            BasePaths[k] = new string(BaseList[k]).Substring(BaseRoot).TrimStart(Separators);
+            BaseIndex[BasePaths[k]] = k;
+        }
+        for (j = 0; j < NumFiles; j++)
+        {
+            FilePaths[j] = new string(FileList[j]).Substring(FileRoot).TrimStart(Separators);
+            Partner[j] = BaseIndex.TryGetValue(FilePaths[j], out k) ? k : -1;
+            if (Partner[j] >= 0) BasePaired[k] = true;
+        }
+
+        foreach (string DirectoryName in Enumerable.Range(0, NumFiles).Where(x => Partner[x] < 0)
+                                                    .Select(x => Path.GetDirectoryName(FilePaths[x])).Distinct().ToList())
+        {
+            int[] Left1 = Enumerable.Range(0, NumBase).Where(x => !BasePaired[x] && Path.GetDirectoryName(BasePaths[x]) == DirectoryName).ToArray();
+            int[] Left2 = Enumerable.Range(0, NumFiles).Where(x => Partner[x] < 0 && Path.GetDirectoryName(FilePaths[x]) == DirectoryName).ToArray();
+            if (Left1.Length == 0) continue;
+            int Status = PairByContent(BaseList, Left1, FileList, Left2, Partner);
+            if (Status != 0) return Status;
+        }
+        return 0;
+    }
+
+    /* Routine to pair the files left on both sides of a directory by content, through SimMatrix and
+     * MatrixCalc. A pairing counts when more than 50 percent of the file's lines continue. */
+    unsafe private int PairByContent(sbyte **BaseList, int[] Left1, sbyte **FileList, int[] Left2, int[] Partner)
+    {
+        int j, k, s, t, Status, BaseLines, FileLines, ContLines;
+        int Smaller = Math.Min(Left1.Length, Left2.Length), Larger = Math.Max(Left1.Length, Left2.Length);
+        bool BaseIsSmaller = Left1.Length <= Left2.Length;
+        double Pairings = 1;
+        float_chain Optimum;
+        float_chain *Node, NextNode;
+
+        /* MatrixCalc tries Larger * (Larger - 1) * ... * (Larger - Smaller + 1) pairings */
+        for (k = 0; k < Smaller; k++) Pairings *= Larger - k;
+        if (Pairings > MAXPAIRINGS) return 29;
+
+        SimMatrix = new float[Left1.Length, Left2.Length];
+        MatchLineMatrix = new int[Left1.Length, Left2.Length];
+        for (k = 0; k < Left1.Length; k++)
+            for (j = 0; j < Left2.Length; j++)
+            {
+                Status = CountContinuingLines(BaseList[Left1[k]], FileList[Left2[j]], &BaseLines, &FileLines, &ContLines);
+                if (Status != 0) return Status;
+                MatchLineMatrix[k, j] = ContLines;
+                SimMatrix[k, j] = (FileLines == 0) ? 0 : ContLines * 100.0f / FileLines;
+            }
+        fixed (float *Matrix = SimMatrix) MatrixCalc(Matrix, Left1.Length, Left2.Length, &Optimum);
+
+        /* The chain gives the score of each pairing along the smaller side. The partner is the first
+         * unused file on the other side with that score. */
+        bool[] Used = new bool[Larger];
+        for (s = 0, Node = &Optimum; s < Smaller && Node != null; s++, Node = Node->next)
+        {
+            for (t = 0; t < Larger; t++)
+                if (!Used[t] && (BaseIsSmaller ? SimMatrix[s, t] : SimMatrix[t, s]) == Node->max) break;
+            if (t == Larger) continue;
+            Used[t] = true;
+            if (Node->max > 50)
+            {
+                if (BaseIsSmaller) Partner[Left2[t]] = Left1[s];
+                else Partner[Left2[s]] = Left1[t];
+            }
+        }
+        for (Node = Optimum.next; Node != null; Node = NextNode)
+        {
+            NextNode = Node->next;
+            Module1.free((void*)Node);
+        }
+        return 0;
+    }
+
+    /* Routine to compare two strings in strcmp order. Without caseSensitive the letters compare
+     * case-blind. DummyString is a scratch buffer of MAXRECLEN bytes that this routine does not need. */
+    unsafe public int CompareStrings(sbyte *string1, sbyte *string2, sbyte *DummyString, bool caseSensitive)
+    {
+        int Char1, Char2;
+        do
+        {
+            Char1 = (byte) *string1++;
+            Char2 = (byte) *string2++;
+            if (!caseSensitive)
+            {
+                Char1 = Char.ToLowerInvariant((char) Char1);
+                Char2 = Char.ToLowerInvariant((char) Char2);
+            }
+        } while (Char1 == Char2 && Char1 != 0);
+        return Char1 - Char2;
+    }
+
+    /* Routine to sort an array of strings in CompareStrings order */
+    unsafe public void sortStringArray(sbyte **StringArray, int arrayLength, bool caseSensitive, sbyte *DummyString)
+    {
+        int i;
+        IntPtr[] Sorted = new IntPtr[arrayLength];
+        for (i = 0; i < arrayLength; i++) Sorted[i] = (IntPtr) StringArray[i];
+        Array.Sort(Sorted, (a, b) => CompareStrings((sbyte*) a, (sbyte*) b, DummyString, caseSensitive));
+        for (i = 0; i < arrayLength; i++) StringArray[i] = (sbyte*) Sorted[i];
     }
     #endregion
 
@@ -264,6 +586,106 @@ unsafe public partial class CodeMeasureApp : IDisposable
                 p = p - 1;
             }
         }
+    }
+
+    /* Routine to copy a string into a malloc'd, null-terminated buffer; null when out of memory */
+    unsafe public sbyte* convert_string_to_char(string String1)
+    {
+        byte[] Bytes = Encoding.Default.GetBytes(String1);
+        sbyte *Buffer = (sbyte*) Module1.malloc((uint)(Bytes.Length + 1));
+        if (Buffer == null) return null;
+        Marshal.Copy(Bytes, 0, (IntPtr) Buffer, Bytes.Length);
+        Buffer[Bytes.Length] = 0;
+        return Buffer;
+    }
+
+    /* Routine to write a text file through the C runtime: OpenError when it cannot be opened,
+     * WriteError when it cannot be written */
+    unsafe private int WriteTextFile(sbyte *FileName, string Text, int OpenError, int WriteError)
+    {
+        int Status = 0;
+        _iobuf *TextFile = Module1.fopen(FileName, "w");
+        if (TextFile == null) return OpenError;
+        sbyte *Buffer = convert_string_to_char(Text);
+        if (Buffer == null || Module1.fputs(Buffer, TextFile) < 0) Status = WriteError;
+        Module1.free((void*)Buffer);
+        if (Module1.fclose(TextFile) != 0) Status = WriteError;
+        return Status;
+    }
+
+    /* Routine to write a configuration file, one setting a line */
+    unsafe public int WriteCMCfile(sbyte *CMCfilename, sbyte *pattern, sbyte **srcDir, int count, bool *addDir,
+                                   bool addFirstVer, int maxpct, int maxlines)
+    {
+        string Text = "FileTypes=" + new string(pattern) + "\nCompareTo=" + (addFirstVer ? "First" : "Previous") +
+                      "\nMaxPercent=" + maxpct + "\nMaxLines=" + maxlines + "\n";
+        for (int i = 0; i < count; i++) Text += "Folder=" + (addDir[i] ? "1 " : "0 ") + new string(srcDir[i]) + "\n";
+        return WriteTextFile(CMCfilename, Text, 3, 3);
+    }
+
+    /* Routine to read a configuration file that WriteCMCfile wrote: 3 when it cannot be opened, 4 when
+     * it cannot be read, 2 for a line it cannot parse */
+    public int ReadCMCfile(string CMCfilename, out string pattern, List<string> srcDir, List<bool> addDir,
+                           out bool addFirstVer, out int maxpct, out int maxlines)
+    {
+        string[] Lines;
+        string Value;
+        int Split;
+
+        pattern = "";
+        addFirstVer = true;
+        maxpct = maxlines = 0;
+        if (!File.Exists(CMCfilename)) return 3;
+        try { Lines = File.ReadAllLines(CMCfilename, Encoding.Default); }
+        catch (Exception) { return 4; }
+        foreach (string Line in Lines)
+        {
+            if (Line.Trim().Length == 0) continue;
+            Split = Line.IndexOf('=');
+            if (Split < 0) return 2;
+            Value = Line.Substring(Split + 1);
+            switch (Line.Substring(0, Split))
+            {
+                case "FileTypes":
+                    pattern = Value;
+                    break;
+                case "CompareTo":
+                    if (Value != "First" && Value != "Previous") return 2;
+                    addFirstVer = (Value == "First");
+                    break;
+                case "MaxPercent":
+                    if (!int.TryParse(Value, out maxpct)) return 2;
+                    break;
+                case "MaxLines":
+                    if (!int.TryParse(Value, out maxlines)) return 2;
+                    break;
+                case "Folder":
+                    /* 1: subdirectories included, 0: not; then the folder */
+                    if (Value.Length < 3 || (Value[0] != '0' && Value[0] != '1') || Value[1] != ' ') return 2;
+                    addDir.Add(Value[0] == '1');
+                    srcDir.Add(Value.Substring(2));
+                    break;
+                default:
+                    return 2;
+            }
+        }
+        return 0;
+    }
+
+    /* Routine to write the CLOC figures of the completed versions to the spreadsheet file SSFilename */
+    unsafe public int WriteSSfile()
+    {
+        int i, k;
+        string Folder, Text = "Version,Folder," + string.Join(",", CLOC_columns) + "\n";
+        for (i = 0; i < NumCompletedVersions; i++)
+        {
+            Folder = new string(VersionDirList[i]);
+            if (Folder.IndexOfAny(new char[] { ',', '"' }) >= 0) Folder = "\"" + Folder.Replace("\"", "\"\"") + "\"";
+            Text += i + "," + Folder;
+            for (k = 0; k < 14; k++) Text += "," + CLOC_array[i, k];
+            Text += "\n";
+        }
+        return WriteTextFile(SSFilename, Text, 23, 25);
     }
 
     /* Routine to get return values for function */
@@ -586,6 +1008,15 @@ unsafe public partial class CodeMeasureApp : IDisposable
     }
 
     /* CrypKey master functions */
+    public int CRYP_CheckLicense()
+    {
+        // Code 9 is the message for an option that is not licensed.
+        if (Module1.GetAuthorization2(0) == 0)
+        {
+            return 0;
+        }
+        return 9;
+    }
     public int CRYP_CheckCrypKeyVersion()
     {
         // Code 10 is the value getErrorMessage reports as an insecure CrypKey version.

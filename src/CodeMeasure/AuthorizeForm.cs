@@ -246,6 +246,28 @@ namespace CodeMeasure
         }
 
         /// <summary>
+        /// Shows this machine's site code and the days left on the license.
+        /// </summary>
+        private unsafe void AuthorizeForm_Load(object sender, EventArgs e)
+        {
+            CodeMeasureApp app = new CodeMeasureApp();
+            // The site code is short; this buffer leaves ample room for it and its terminator.
+            sbyte* code = (sbyte*)Module1.malloc(64);
+            if (app.CRYP_GetSiteCode(app.CrypKey_ErrString, code) != 0)
+            {
+                MessageBox.Show(app.getErrorMessage(7), "License error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+            else
+            {
+                this.SiteCode.Text = new string(code);
+            }
+            Module1.free((void*)code);
+            int days = app.CRYP_GetLicenseDays();
+            this.DaysRemaining.Text = days < 0 ? "unlimited" : days.ToString();
+            app.Dispose();
+        }
+
+        /// <summary>
         /// User closes the form without authorizing.
         /// </summary>
         private void CancelButton_Click(object sender, EventArgs e)

@@ -652,6 +652,36 @@ if(Checkbox_UnmodContinuingLOC.Checked == true)
 }   //  End of Checkbox_UnmodContinuingLOC_CheckedChanged
 
 
+private unsafe void SaveButton_Click(object sender, EventArgs e)
+{   //  Begin SaveButton_Click
+
+int CryptRV, Status;
+
+//  Saving the spreadsheet is a licensed option
+CryptRV = cma1.CRYP_CheckLicense();
+if(CryptRV != 0)
+   {   //  Begin if
+   MessageBox.Show(cma1.getErrorMessage(CryptRV),("License error"),MessageBoxButtons.OK,MessageBoxIcon.Hand);
+   }   //  End of if
+   else if(saveSSFileDialog.ShowDialog() == DialogResult.OK)
+      {   //  Begin else
+      cma1.SSFilename = cma1.convert_string_to_char(saveSSFileDialog.FileName);
+      Status = cma1.WriteSSfile();
+      Module1.free((void*)cma1.SSFilename);
+      cma1.SSFilename = null;
+      if(Status == 0)
+         {   //  Begin double if
+         SSFileSaved = true;
+         }   //  End of double if
+         else
+            {   //  Begin double else
+            MessageBox.Show(cma1.getErrorMessage(Status),("Error"),MessageBoxButtons.OK,MessageBoxIcon.Hand);
+            }   //  End of double else
+      }   //  End of else
+
+}   //  End of SaveButton_Click
+
+
 private void CloseButton_Click(object sender, EventArgs e)
 {   //  Begin CloseButton_Click
 

@@ -658,6 +658,124 @@ namespace CodeMeasure
             }
         }
 
+        private void MainForm_Load(object sender, EventArgs e)
+        {
+            this.cma1 = new CodeMeasureApp();
+            // The licensing library is ended on close only when it started here.
+            if (Module1.InitCrypkey() == 0)
+            {
+                this.cma1.CrypKeyInitialized = true;
+            }
+            int Status = this.cma1.CRYP_CheckCrypKeyVersion();
+            if (Status != 0)
+            {
+                MessageBox.Show(this.cma1.getErrorMessage(Status), "License error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            }
+        }
+
+        /// <summary>
+        /// Checks the settings, hands them to cma1 in buffers that EndComparison frees, compares the
+        /// versions and shows the CLOC graph in place of the main window.
+        /// </summary>
+        private unsafe void GoButton_Click(object sender, EventArgs e)
+        {
+            int Index, Status = 0, maxpct, maxlines;
+            int count = this.VersionList.Items.Count;
+            string[] types = this.FileTypes.Text.Split(new char[] { ' ', ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+
+            if (count < 2) Status = 27;
+            else if (count > CodeMeasureApp.MAXVERSIONS) Status = 32;
+            else if (types.Length == 0) Status = 15;
+            else if (types.Length > CodeMeasureApp.MAXFILETYPES) Status = 28;
+            else if (!int.TryParse(this.MaxPct.Text, out maxpct) || maxpct < 0 || maxpct > 99) Status = 20;
+            else if (!int.TryParse(this.MaxLines.Text, out maxlines) || maxlines < 0 || maxlines > 1000) Status = 19;
+            else
+            {
+                this.cma1.MaxPercentChanged = maxpct;
+                this.cma1.MaxLinesChanged = maxlines;
+            }
+            if (Status != 0)
+            {
+                MessageBox.Show(this.cma1.getErrorMessage(Status), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return;
+            }
+
+            this.cma1.VersionDirList = (sbyte**) Module1.malloc((uint) (count * sizeof(sbyte*)));
+            this.cma1.SubdirList = (bool*) Module1.malloc((uint) count);
+            for (Index = 0; Index < count; Index++)
+            {
+                this.cma1.VersionDirList[Index] = this.cma1.convert_string_to_char(this.VersionList.Items[Index].ToString());
+                // A checked folder includes its subdirectories.
+                this.cma1.SubdirList[Index] = this.VersionList.GetItemCheckState(Index) == CheckState.Checked;
+            }
+            this.cma1.NumVersions = count;
+            this.cma1.FileTypeArray = (sbyte**) Module1.malloc((uint) (types.Length * sizeof(sbyte*)));
+            for (Index = 0; Index < types.Length; Index++)
+            {
+                this.cma1.FileTypeArray[Index] = this.cma1.convert_string_to_char(types[Index]);
+            }
+            this.cma1.NumFileTypes = types.Length;
+
+            Status = this.cma1.CompareVersions(this.FirstVerButton.Checked);
+            if (Status != 0)
+            {
+                MessageBox.Show(this.cma1.getErrorMessage(Status), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                this.cma1.EndComparison();
+                return;
+            }
+            // The graph ends the comparison and shows this window again when it closes.
+            this.Hide();
+            new GraphForm(this.cma1.CLOC_array, this.cma1.NumCompletedVersions, this, this.cma1).Show();
+        }
+
+        private void openToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (this.openConfigFileDialog.ShowDialog() == DialogResult.OK)
+            {
+                this.openConfigFile(this.openConfigFileDialog.FileName);
+            }
+        }
+
+        /// <summary>
+        /// Reads a configuration file into the form. On an error the message is shown and the form
+        /// stays as it was.
+        /// </summary>
+        private void openConfigFile(string CMCfilename)
+        {
+            string pattern;
+            bool addFirstVer;
+            int maxpct, maxlines;
+            List<string> srcDir = new List<string>();
+            List<bool> addDir = new List<bool>();
+
+            int Status = this.cma1.ReadCMCfile(CMCfilename, out pattern, srcDir, addDir, out addFirstVer, out maxpct, out maxlines);
+            if (Status != 0)
+            {
+                MessageBox.Show(this.cma1.getErrorMessage(Status), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                return;
+            }
+            this.VersionList.Items.Clear();
+            for (int Index = 0; Index < srcDir.Count; Index++)
+            {
+                this.VersionList.Items.Add(srcDir[Index], addDir[Index]);
+            }
+            this.FileTypes.Text = pattern;
+            this.FirstVerButton.Checked = addFirstVer;
+            this.PreVerButton.Checked = !addFirstVer;
+            this.MaxPct.Text = maxpct.ToString();
+            this.MaxLines.Text = maxlines.ToString();
+            this.Statusfile.Text = "Configuration file: " + Path.GetFileName(CMCfilename);
+            // Save now writes back to the opened file.
+            this.saveConfigFileDialog.FileName = CMCfilename;
+            this.ParametersModified = false;
+        }
+
+        private void authorizeToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            // The user guide is shipped beside the program.
+            Help.ShowHelpIndex(this, Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "CodeMeasure.htm"));
+        }
+
         private void quitToolStripMenuItem_Click(object sender, EventArgs e)
         {
             this.Close();
