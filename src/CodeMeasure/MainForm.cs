@@ -773,7 +773,7 @@ namespace CodeMeasure
         private void authorizeToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The user guide is shipped beside the program.
-            Help.ShowHelpIndex(this, Path.Combine(Path.GetDirectoryName(typeof(MainForm).Assembly.Location), "CodeMeasure.htm"));
+            Help.ShowHelpIndex(this, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CodeMeasure.htm"));
         }
 
         private void quitToolStripMenuItem_Click(object sender, EventArgs e)
