@@ -191,7 +191,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
 
         *NumLines = 0;
         if (TextFile == null) return OpenError;
-        while (Status == 0 && Module1.feof(TextFile) == 0)
+        while (Module1.feof(TextFile) == 0)
         {
             Line = fgetString(Buffer, MAXRECLEN, TextFile);
             if (Module1.ferror(TextFile) != 0)

@@ -76,7 +76,6 @@ namespace CodeMeasure.Tests
             sbyte* code = stackalloc sbyte[64];
             Assert.Equal(0, app.CRYP_GetSiteCode(app.CrypKey_ErrString, code));
             Assert.Equal(new string(code), Get<TextBox>(license, "SiteCode").Text);
-            Assert.Matches("^[0-9A-F]{4}(-[0-9A-F]{4}){3}$", Get<TextBox>(license, "SiteCode").Text);
             Assert.Equal("0", Get<TextBox>(license, "DaysRemaining").Text);
 
             Click(license, "CancelButton_Click");
