@@ -289,7 +289,6 @@ unsafe public partial class CodeMeasureApp : IDisposable
         int[] Partner = null;
 
         ContLineArray = (int*) Module1.malloc((uint)(MAXFILES * sizeof(int)));
-        for (j = 0; j < 14; j++) CLOC_array[Version, j] = 0;
         Status = ListVersionFiles(Base, BaseList, &NumBase, null, &BaseLOC);
         if (Status == 0) Status = ListVersionFiles(Version, FileList, &NumFiles, &LOC, null);
         if (Status == 0)
@@ -1017,6 +1016,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
         }
         return 9;
     }
+
     public int CRYP_CheckCrypKeyVersion()
     {
         // Code 10 is the value getErrorMessage reports as an insecure CrypKey version.
