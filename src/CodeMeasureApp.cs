@@ -156,14 +156,16 @@ unsafe public partial class CodeMeasureApp : IDisposable
     {
         int i, Status, NumLines;
         string[] FileNames = Directory.GetFiles(new string(SearchDirectory));
+        Regex[] FileTypes = new Regex[NumFileTypes];
 
+        /* A file type is a wildcard pattern such as *.c, matched whatever the case */
+        for (i = 0; i < NumFileTypes; i++)
+            FileTypes[i] = new Regex("^" + Regex.Escape(new string(FileTypeArray[i])).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase);
         Array.Sort(FileNames, StringComparer.Ordinal);
         foreach (string FileName in FileNames)
         {
-            /* A file type is a wildcard pattern such as *.c, matched whatever the case */
             for (i = 0; i < NumFileTypes; i++)
-                if (Regex.IsMatch(Path.GetFileName(FileName), "^" + Regex.Escape(new string(FileTypeArray[i])).Replace(@"\*", ".*").Replace(@"\?", ".") + "$", RegexOptions.IgnoreCase))
-                    break;
+                if (FileTypes[i].IsMatch(Path.GetFileName(FileName))) break;
             if (i == NumFileTypes) continue;
             if (*NumSubdirs == MAXFILES) return 30;
             if (FileName.Length > MAXPATH) return 21;
