@@ -543,7 +543,6 @@ unsafe public partial class CodeMeasureApp : IDisposable
                 // Carriage returns are dropped so CRLF and LF lines read the same.
                 case (int)'\r': break;
                 case (int)'\n': /* End of line. */
-                    if (LongLine && Module1.feof(TextFile) == 0 && Module1.ferror(TextFile) == 0) Module1.getc(TextFile);
                     /* Next time a fgetString() will start at the beginning of a new line */
                     string_[i] = (sbyte) 0;
                     return string_;

@@ -121,6 +121,10 @@ namespace CodeMeasure.Tests
                 Tree("f.c", "int a;\nint b;"),
                 Tree("f.c", "\r\n   int a;\t \r\n\r\n\t\r\n  int b;"));
             Assert.Equal(new[] { 1, 1, 0, 2, 2, 0, 0, 0, 1, 0, 2, 2, 0, 1 }, Row(cma.CLOC_array, 1));
+
+            // A line of bytes outside 1..126 only: the next line keeps its first character.
+            cma = Compare(out status, true, true, 0, 0, Tree("f.c", "y\n"), Tree("f.c", "\u00e9\ny\n"));
+            Assert.Equal(new[] { 1, 1, 0, 1, 1, 0, 0, 0, 1, 0, 1, 1, 0, 1 }, Row(cma.CLOC_array, 1));
         }
 
         [Fact]
