@@ -414,10 +414,15 @@ namespace CodeMeasure
             if (this.VersionList.SelectedIndex > 0)
             {
                 // The upper neighbour's text is copied into the hidden TempText before its slot is
-                // overwritten. The two writes below then swap the entries.
+                // overwritten. The two writes below then swap the entries, and the check states
+                // (include subdirectories) are set back on the moved entries.
+                CheckState movedState = this.VersionList.GetItemCheckState(this.VersionList.SelectedIndex);
+                CheckState otherState = this.VersionList.GetItemCheckState(this.VersionList.SelectedIndex - 1);
                 this.TempText.Text = this.VersionList.Items[this.VersionList.SelectedIndex - 1].ToString();
                 this.VersionList.Items[this.VersionList.SelectedIndex - 1] = this.VersionList.SelectedItem;
                 this.VersionList.Items[this.VersionList.SelectedIndex] = this.TempText.Text;
+                this.VersionList.SetItemCheckState(this.VersionList.SelectedIndex - 1, movedState);
+                this.VersionList.SetItemCheckState(this.VersionList.SelectedIndex, otherState);
                 // The selection moves with the item, so repeated clicks keep moving the same
                 // folder.
                 this.VersionList.SelectedIndex = this.VersionList.SelectedIndex - 1;
@@ -433,9 +438,13 @@ namespace CodeMeasure
                 int num = this.VersionList.Items.Count - 1;
                 if (this.VersionList.SelectedIndex < num)
                 {
+                    CheckState movedState = this.VersionList.GetItemCheckState(this.VersionList.SelectedIndex);
+                    CheckState otherState = this.VersionList.GetItemCheckState(this.VersionList.SelectedIndex + 1);
                     this.TempText.Text = this.VersionList.Items[this.VersionList.SelectedIndex + 1].ToString();
                     this.VersionList.Items[this.VersionList.SelectedIndex + 1] = this.VersionList.SelectedItem;
                     this.VersionList.Items[this.VersionList.SelectedIndex] = this.TempText.Text;
+                    this.VersionList.SetItemCheckState(this.VersionList.SelectedIndex + 1, movedState);
+                    this.VersionList.SetItemCheckState(this.VersionList.SelectedIndex, otherState);
                     this.VersionList.SelectedIndex = this.VersionList.SelectedIndex + 1;
                     this.ParametersModified = true;
                 }
@@ -565,7 +574,7 @@ namespace CodeMeasure
                             Module1.free(addDir);
                             if (Index > 0)
                             {
-                                int num3 = Index - 1;
+                                int num3 = Index;
                                 while (num3 > 0)
                                 {
                                     Module1.free(srcDir[num3 - 1]);

@@ -43,16 +43,20 @@ namespace CodeMeasure.Tests
         {
             MainForm form = StartMainForm(null);
             CheckedListBox list = Get<CheckedListBox>(form, "VersionList");
-            list.Items.AddRange(new object[] { "v1", "v2", "v3" });
+            list.Items.AddRange(new object[] { "v1", "v2" });
+            list.Items.Add("v3", true);
 
+            // The check marks (include subdirectories) move with their folders.
             list.SelectedIndex = 2;
             Click(form, "UpButton_Click");
             Assert.Equal(new[] { "v1", "v3", "v2" }, list.Items.Cast<string>());
+            Assert.Equal(new[] { 1 }, list.CheckedIndices.Cast<int>());
             Assert.Equal(1, list.SelectedIndex);
 
             list.SelectedIndex = 0;
             Click(form, "DownButton_Click");
             Assert.Equal(new[] { "v3", "v1", "v2" }, list.Items.Cast<string>());
+            Assert.Equal(new[] { 0 }, list.CheckedIndices.Cast<int>());
 
             Click(form, "RemoveButton_Click");
             Assert.Equal(new[] { "v3", "v2" }, list.Items.Cast<string>());
