@@ -1,10 +1,6 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.CompilerServices;
-using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 
 namespace CodeMeasure
 {
@@ -41,11 +37,11 @@ namespace CodeMeasure
             System.ComponentModel.Container container = components;
             if (container != null)
             {
-                ((IDisposable)container).Dispose();
+                container.Dispose();
             }
         }
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {

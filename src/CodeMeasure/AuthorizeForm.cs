@@ -81,10 +81,10 @@ namespace CodeMeasure
         /// </summary>
         private void DisposeComponents()
         {
-            Container local0 = this.components;
-            if (local0 != null)
+            Container container = this.components;
+            if (container != null)
             {
-                ((IDisposable)local0).Dispose();
+                container.Dispose();
             }
         }
 

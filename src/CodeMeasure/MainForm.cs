@@ -5,12 +5,8 @@ namespace CodeMeasure
     using System.ComponentModel;
     using System.Drawing;
     using System.IO;
-    using System.Runtime.CompilerServices;
-    using System.Runtime.ConstrainedExecution;
     using System.Runtime.ExceptionServices;
-    using System.Security.Permissions;
     using System.Windows.Forms;
-    using System.Windows.Forms.DataVisualization.Charting;
 
     public partial class MainForm : Form
     {
