@@ -41,9 +41,9 @@ namespace CodeMeasure
         private ToolStripMenuItem openToolStripMenuItem;
         private ToolStripMenuItem saveToolStripMenuItem;
         private ToolStripMenuItem saveAsToolStripMenuItem;
-        private  ToolStripMenuItem helpToolStripMenuItem1;
-        private ToolStripMenuItem guideToolStripMenuItem;
-        private ToolStripMenuItem authorizeToolStripMenuItem;
+        private ToolStripMenuItem helpToolStripMenuItem;
+        private ToolStripMenuItem aboutToolStripMenuItem;
+        private ToolStripMenuItem indexToolStripMenuItem;
         private TextBox MaxPct;
         private TextBox MaxLines;
         private Container components;
@@ -121,9 +121,9 @@ namespace CodeMeasure
             this.saveToolStripMenuItem = new ToolStripMenuItem();
             this.saveAsToolStripMenuItem = new ToolStripMenuItem();
             this.quitToolStripMenuItem = new ToolStripMenuItem();
-            this.helpToolStripMenuItem1 = new ToolStripMenuItem();
-            this.guideToolStripMenuItem = new ToolStripMenuItem();
-            this.authorizeToolStripMenuItem = new ToolStripMenuItem();
+            this.helpToolStripMenuItem = new ToolStripMenuItem();
+            this.aboutToolStripMenuItem = new ToolStripMenuItem();
+            this.indexToolStripMenuItem = new ToolStripMenuItem();
             this.licenseToolStripMenuItem = new ToolStripMenuItem();
             this.MaxPct = new TextBox();
             this.MaxLines = new TextBox();
@@ -272,15 +272,13 @@ namespace CodeMeasure
             this.label7.Size = new Size(0x24, 13);
             this.label7.TabIndex = 0x15;
             this.label7.Text = "Latest";
-            ToolStripItem[] toolStripItems = new ToolStripItem[] { this.fileToolStripMenuItem, this.helpToolStripMenuItem1 };
-            this.menuStrip1.Items.AddRange(toolStripItems);
+            this.menuStrip1.Items.AddRange(new ToolStripItem[] { this.fileToolStripMenuItem, this.helpToolStripMenuItem });
             this.menuStrip1.Location = new Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
             this.menuStrip1.Size = new Size(0x1ee, 0x18);
             this.menuStrip1.TabIndex = 0x1a;
             this.menuStrip1.Text = "menuStrip1";
-            ToolStripItem[] itemArray2 = new ToolStripItem[] { this.openToolStripMenuItem, this.saveToolStripMenuItem, this.saveAsToolStripMenuItem, this.quitToolStripMenuItem };
-            this.fileToolStripMenuItem.DropDownItems.AddRange(itemArray2);
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.openToolStripMenuItem, this.saveToolStripMenuItem, this.saveAsToolStripMenuItem, this.quitToolStripMenuItem });
             this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
             this.fileToolStripMenuItem.Size = new Size(0x25, 20);
             this.fileToolStripMenuItem.Text = "&File";
@@ -300,19 +298,18 @@ namespace CodeMeasure
             this.quitToolStripMenuItem.Size = new Size(0x7b, 0x16);
             this.quitToolStripMenuItem.Text = "E&xit";
             this.quitToolStripMenuItem.Click += new EventHandler(this.quitToolStripMenuItem_Click);
-            ToolStripItem[] itemArray3 = new ToolStripItem[] { this.guideToolStripMenuItem, this.authorizeToolStripMenuItem, this.licenseToolStripMenuItem };
-            this.helpToolStripMenuItem1.DropDownItems.AddRange(itemArray3);
-            this.helpToolStripMenuItem1.Name = "helpToolStripMenuItem1";
-            this.helpToolStripMenuItem1.Size = new Size(0x2c, 20);
-            this.helpToolStripMenuItem1.Text = "&Help";
-            this.guideToolStripMenuItem.Name = "guideToolStripMenuItem";
-            this.guideToolStripMenuItem.Size = new Size(0x71, 0x16);
-            this.guideToolStripMenuItem.Text = "&About";
-            this.guideToolStripMenuItem.Click += new EventHandler(this.guideToolStripMenuItem_Click);
-            this.authorizeToolStripMenuItem.Name = "authorizeToolStripMenuItem";
-            this.authorizeToolStripMenuItem.Size = new Size(0x71, 0x16);
-            this.authorizeToolStripMenuItem.Text = "&Index";
-            this.authorizeToolStripMenuItem.Click += new EventHandler(this.authorizeToolStripMenuItem_Click);
+            this.helpToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] { this.aboutToolStripMenuItem, this.indexToolStripMenuItem, this.licenseToolStripMenuItem });
+            this.helpToolStripMenuItem.Name = "helpToolStripMenuItem";
+            this.helpToolStripMenuItem.Size = new Size(0x2c, 20);
+            this.helpToolStripMenuItem.Text = "&Help";
+            this.aboutToolStripMenuItem.Name = "aboutToolStripMenuItem";
+            this.aboutToolStripMenuItem.Size = new Size(0x71, 0x16);
+            this.aboutToolStripMenuItem.Text = "&About";
+            this.aboutToolStripMenuItem.Click += new EventHandler(this.aboutToolStripMenuItem_Click);
+            this.indexToolStripMenuItem.Name = "indexToolStripMenuItem";
+            this.indexToolStripMenuItem.Size = new Size(0x71, 0x16);
+            this.indexToolStripMenuItem.Text = "&Index";
+            this.indexToolStripMenuItem.Click += new EventHandler(this.indexToolStripMenuItem_Click);
             this.licenseToolStripMenuItem.Name = "licenseToolStripMenuItem";
             this.licenseToolStripMenuItem.Size = new Size(0x71, 0x16);
             this.licenseToolStripMenuItem.Text = "&License";
@@ -344,8 +341,7 @@ namespace CodeMeasure
             this.saveConfigFileDialog.DefaultExt = "cmc";
             this.saveConfigFileDialog.Filter = "CodeMeasure Config files (*.cmc)|*.cmc";
             this.saveConfigFileDialog.Title = "Save CodeMeasure Configuration File";
-            ToolStripItem[] items = new ToolStripItem[] { this.Statusfile };
-            this.statusStrip1.Items.AddRange(items);
+            this.statusStrip1.Items.AddRange(new ToolStripItem[] { this.Statusfile });
             this.statusStrip1.Location = new Point(0, 0x15b);
             this.statusStrip1.Name = "statusStrip1";
             this.statusStrip1.Size = new Size(0x1ee, 0x16);
@@ -431,8 +427,7 @@ namespace CodeMeasure
             // SelectedIndex is -1 when nothing is selected, and the last item cannot move down.
             if (this.VersionList.SelectedIndex >= 0)
             {
-                int num = this.VersionList.Items.Count - 1;
-                if (this.VersionList.SelectedIndex < num)
+                if (this.VersionList.SelectedIndex < this.VersionList.Items.Count - 1)
                 {
                     CheckState movedState = this.VersionList.GetItemCheckState(this.VersionList.SelectedIndex);
                     CheckState otherState = this.VersionList.GetItemCheckState(this.VersionList.SelectedIndex + 1);
@@ -467,7 +462,7 @@ namespace CodeMeasure
         {
         }
 
-        private void guideToolStripMenuItem_Click(object sender, EventArgs e)
+        private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
         {
             new AboutForm().Show();
         }
@@ -513,11 +508,11 @@ namespace CodeMeasure
             sbyte** srcDir;
             bool* addDir;
             // A null result means the text could not be converted. Every allocation failure in
-            // this method reports error 0x12 and frees whatever was already allocated.
+            // this method reports error 18 and frees whatever was already allocated.
             sbyte* pattern = this.cma1.convert_string_to_char(this.FileTypes.Text);
             if (pattern == null)
             {
-                MessageBox.Show(this.cma1.getErrorMessage(0x12), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(this.cma1.getErrorMessage(18), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             else
             {
@@ -528,7 +523,7 @@ namespace CodeMeasure
                 if (addDir == null)
                 {
                     Module1.free(pattern);
-                    MessageBox.Show(this.cma1.getErrorMessage(0x12), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show(this.cma1.getErrorMessage(18), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
                 else
                 {
@@ -539,7 +534,7 @@ namespace CodeMeasure
                     {
                         Module1.free(pattern);
                         Module1.free(addDir);
-                        MessageBox.Show(this.cma1.getErrorMessage(0x12), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                        MessageBox.Show(this.cma1.getErrorMessage(18), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
                     else
                     {
@@ -570,41 +565,39 @@ namespace CodeMeasure
                             Module1.free(addDir);
                             if (Index > 0)
                             {
-                                int num3 = Index;
-                                while (num3 > 0)
+                                while (Index > 0)
                                 {
-                                    Module1.free(srcDir[num3 - 1]);
-                                    num3--;
+                                    Module1.free(srcDir[Index - 1]);
+                                    Index--;
                                 }
                             }
                             Module1.free(srcDir);
-                            MessageBox.Show(this.cma1.getErrorMessage(0x12), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                            MessageBox.Show(this.cma1.getErrorMessage(18), "ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         }
                         else
                         {
                             // This is true when versions are compared against the first one, and
                             // false when they are compared against the previous one.
-                            bool addFirstVer = !this.FirstVerButton.Checked ? false : true;
-                            bool prevAddFirstVer = addFirstVer;
+                            bool addFirstVer = this.FirstVerButton.Checked;
                             // Convert.ToInt32 throws FormatException on text that is not a number.
                             // MaxLength limits MaxPct to two characters and MaxLines to four.
                             int maxpct = Convert.ToInt32(this.MaxPct.Text);
                             int maxlines = Convert.ToInt32(this.MaxLines.Text);
                             // A return of 0 means success. Any other value is an error code that
                             // getErrorMessage turns into text.
-                            int num4 = this.cma1.WriteCMCfile(CMCfilename, pattern, srcDir, count, addDir, prevAddFirstVer, maxpct, maxlines);
+                            int Status = this.cma1.WriteCMCfile(CMCfilename, pattern, srcDir, count, addDir, addFirstVer, maxpct, maxlines);
                             Module1.free(pattern);
                             Module1.free(addDir);
                             // The converted strings are freed whether or not the write succeeded,
                             // because WriteCMCfile has already returned by this point.
-                            for (int num5 = count - 1; num5 >= 0; num5--)
+                            for (Index = count - 1; Index >= 0; Index--)
                             {
-                                Module1.free(srcDir[num5]);
+                                Module1.free(srcDir[Index]);
                             }
                             Module1.free(srcDir);
-                            if (num4 != 0)
+                            if (Status != 0)
                             {
-                                MessageBox.Show(this.cma1.getErrorMessage(num4), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                                MessageBox.Show(this.cma1.getErrorMessage(Status), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                             }
                             else
                             {
@@ -625,15 +618,15 @@ namespace CodeMeasure
             // file name is known yet. Otherwise it overwrites the current file without asking.
             if (this.ParametersModified && ((!string.IsNullOrEmpty(this.saveConfigFileDialog.FileName) || (this.saveConfigFileDialog.ShowDialog() == DialogResult.OK))))
             {
-                sbyte* cMCfilename = this.cma1.convert_string_to_char(this.saveConfigFileDialog.FileName);
-                if (cMCfilename == null)
+                sbyte* CMCfilename = this.cma1.convert_string_to_char(this.saveConfigFileDialog.FileName);
+                if (CMCfilename == null)
                 {
-                       MessageBox.Show(this.cma1.getErrorMessage(0x12), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                       MessageBox.Show(this.cma1.getErrorMessage(18), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
                 else
                 {
-                    this.saveConfigFile(cMCfilename);
-                    Module1.free(cMCfilename);
+                    this.saveConfigFile(CMCfilename);
+                    Module1.free(CMCfilename);
                 }
             }
         }
@@ -646,18 +639,18 @@ namespace CodeMeasure
             {
                 if (this.saveConfigFileDialog.ShowDialog() == DialogResult.OK)
                 {
-                    sbyte* cMCfilename = this.cma1.convert_string_to_char(this.saveConfigFileDialog.FileName);
-                    if (cMCfilename == null)
+                    sbyte* CMCfilename = this.cma1.convert_string_to_char(this.saveConfigFileDialog.FileName);
+                    if (CMCfilename == null)
                     {
-                       MessageBox.Show(this.cma1.getErrorMessage(0x12), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                       MessageBox.Show(this.cma1.getErrorMessage(18), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     }
                     else
                     {
-                        this.saveConfigFile(cMCfilename);
+                        this.saveConfigFile(CMCfilename);
                         // The status bar is updated even if saveConfigFile reported an error,
                         // because saveConfigFile does not return a result.
                         this.Statusfile.Text = "Configuration file: " + Path.GetFileName(this.saveConfigFileDialog.FileName);
-                        Module1.free(cMCfilename);
+                        Module1.free(CMCfilename);
                     }
                 }
             }
@@ -775,7 +768,7 @@ namespace CodeMeasure
             this.ParametersModified = false;
         }
 
-        private void authorizeToolStripMenuItem_Click(object sender, EventArgs e)
+        private void indexToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The user guide is shipped beside the program.
             Help.ShowHelpIndex(this, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CodeMeasure.htm"));

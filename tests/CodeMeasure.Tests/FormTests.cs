@@ -27,7 +27,7 @@ namespace CodeMeasure.Tests
         public void HelpAbout_ShowsProgramVersionAndCompany()
         {
             MainForm form = StartMainForm(null);
-            Click(form, "guideToolStripMenuItem_Click");
+            Click(form, "aboutToolStripMenuItem_Click");
             Application.DoEvents();
             AboutForm about = Application.OpenForms.OfType<AboutForm>().Single();
 
@@ -113,7 +113,7 @@ namespace CodeMeasure.Tests
         public void HelpIndex_OpensTheGuideShippedBesideTheProgram()
         {
             MainForm form = StartMainForm(null);
-            Click(form, "authorizeToolStripMenuItem_Click");
+            Click(form, "indexToolStripMenuItem_Click");
             string guide = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "CodeMeasure.htm");
             Assert.Contains("<h1>CodeMeasure user guide</h1>", File.ReadAllText(guide));
             form.Close();
