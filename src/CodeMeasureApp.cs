@@ -12,7 +12,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
     /* Routine to clean-up */
     private unsafe void CleanUp()
     {
-        Module1.free((void*)CrypKey_ErrString);
+        Module1.free(CrypKey_ErrString);
     }
 
     /* Constructor */
@@ -235,8 +235,8 @@ unsafe public partial class CodeMeasureApp : IDisposable
         }
         freeStringArray(Input1_File, *BaseLines);
         freeStringArray(Input2_File, *FileLines);
-        Module1.free((void*)Input1_File);
-        Module1.free((void*)Input2_File);
+        Module1.free(Input1_File);
+        Module1.free(Input2_File);
         return Status;
     }
 
@@ -270,7 +270,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
         {
             sbyte *SearchDirectory = convert_string_to_char(DirectoryName);
             Status = ComputeFiles2(SearchDirectory, FileTypeArray, NumFileTypes, true, FileList, NumFiles, Input2_Count, Input1_Count);
-            Module1.free((void*)SearchDirectory);
+            Module1.free(SearchDirectory);
             if (Status != 0) break;
         }
         return Status;
@@ -328,9 +328,9 @@ unsafe public partial class CodeMeasureApp : IDisposable
 
         freeStringArray(BaseList, NumBase);
         freeStringArray(FileList, NumFiles);
-        Module1.free((void*)BaseList);
-        Module1.free((void*)FileList);
-        Module1.free((void*)ContLineArray);
+        Module1.free(BaseList);
+        Module1.free(FileList);
+        Module1.free(ContLineArray);
         ContLineArray = null;
         return Status;
     }
@@ -416,7 +416,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
         for (Node = Optimum.next; Node != null; Node = NextNode)
         {
             NextNode = Node->next;
-            Module1.free((void*)Node);
+            Module1.free(Node);
         }
         return 0;
     }
@@ -459,13 +459,13 @@ unsafe public partial class CodeMeasureApp : IDisposable
 
         // Each string is freed before the array that holds it. The counts bound these loops, so
         // they must match what was allocated.
-        for (i = 0; i < NumVersions; i++) Module1.free((void*)VersionDirList[i]);
+        for (i = 0; i < NumVersions; i++) Module1.free(VersionDirList[i]);
         NumVersions = 0;
-        Module1.free((void*)VersionDirList);
-        Module1.free((void*)SubdirList);
+        Module1.free(VersionDirList);
+        Module1.free(SubdirList);
 
-        for (i = 0; i < NumFileTypes; i++) Module1.free((void*)FileTypeArray[i]);
-        Module1.free((void*)FileTypeArray);
+        for (i = 0; i < NumFileTypes; i++) Module1.free(FileTypeArray[i]);
+        Module1.free(FileTypeArray);
         NumFileTypes = 0;
     }
     #endregion
@@ -538,7 +538,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                 case (int)'\r': break;
                 case (int)'\n': /* End of line. */
                     /* Next time a fgetString() will start at the beginning of a new line */
-                    string_[i] = (sbyte) 0;
+                    string_[i] = 0;
                     return string_;
                 default:
                     // Character is signed, so bytes 128 to 255 are negative and fall outside
@@ -551,7 +551,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                         if (i == MaxLength - 1) /* String exceeds limit */
                         { /* Strings are all MAXRECLEN in length, so we should never reach this point. */
                             if (LongLine && Module1.feof(TextFile) == 0 && Module1.ferror(TextFile) == 0) Module1.getc(TextFile);
-                            string_[i] = (sbyte) 0;
+                            string_[i] = 0;
                             return string_;
                         }
                     }
@@ -560,7 +560,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
             }
             Character = (sbyte) Module1.getc(TextFile);
         }
-        string_[i] = (sbyte) 0;
+        string_[i] = 0;
         return string_;
     }
     /* Routine to free array of strings. */
@@ -573,7 +573,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
             sbyte** p = StringArray + arrayLength - 1;
             while (true)
             {
-                Module1.free((void*)*p);
+                Module1.free(*p);
                 arrayLength = arrayLength - 1;
                 if (arrayLength <= 0)
                     break;
@@ -602,7 +602,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
         if (TextFile == null) return OpenError;
         sbyte *Buffer = convert_string_to_char(Text);
         if (Buffer == null || Module1.fputs(Buffer, TextFile) < 0) Status = WriteError;
-        Module1.free((void*)Buffer);
+        Module1.free(Buffer);
         if (Module1.fclose(TextFile) != 0) Status = WriteError;
         return Status;
     }
@@ -850,7 +850,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                         // smaller matrix.
                         list[i] = (float_chain*) Module1.malloc((uint)sizeof(float_chain));
                         Value = MatrixCalc(SubMatrix, row - 1, col - 1, list[i]) + Value;
-                        Module1.free((void*)SubMatrix);
+                        Module1.free(SubMatrix);
                     } else {
                         list[i] = null;
                     }
@@ -860,7 +860,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                         thisItem = optimum->next;
                         while (thisItem != null) {
                             nextItem = thisItem->next;
-                            Module1.free((void*)thisItem);
+                            Module1.free(thisItem);
                             thisItem = nextItem;
                         }
                         optimum->max = *pSim;
@@ -871,7 +871,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                         thisItem = list[i];
                         while (thisItem != null) {
                             nextItem = thisItem->next;
-                            Module1.free((void*)thisItem);
+                            Module1.free(thisItem);
                             thisItem = nextItem;
                         }
                     }
@@ -901,7 +901,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                         }
                         list[i] = (float_chain*) Module1.malloc((uint)sizeof(float_chain));
                         Value = MatrixCalc(SubMatrix, row - 1, col - 1, list[i]) + Value;
-                        Module1.free((void*)SubMatrix);
+                        Module1.free(SubMatrix);
                     } else {
                         list[i] = null;
                     }
@@ -909,7 +909,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                         thisItem = optimum->next;
                         while (thisItem != null) {
                             nextItem = thisItem->next;
-                            Module1.free((void*)thisItem);
+                            Module1.free(thisItem);
                             thisItem = nextItem;
                         }
                         optimum->max = SimMatrix[i];
@@ -919,7 +919,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
                         thisItem = list[i];
                         while (thisItem != null) {
                             nextItem = thisItem->next;
-                            Module1.free((void*)thisItem);
+                            Module1.free(thisItem);
                             thisItem = nextItem;
                         }
                     }
@@ -927,7 +927,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
             }
         }
 
-        Module1.free((void*)list);
+        Module1.free(list);
         // For example, [[90,10],[20,80]] gives 170 with the chain 90 then 80. A 1x1 matrix holding
         // 0 leaves optimum at 0 with no chain.
         return max;
@@ -938,15 +938,15 @@ unsafe public partial class CodeMeasureApp : IDisposable
     {
         // Adds one when the fraction is 0.5 or more, so 2.5 gives 3 and 2.49 gives 2. The cast
         // truncates toward zero, so -2.7 gives -2.
-        int numeratorFloat = (int)number;
+        int truncated = (int)number;
 
-        if ((number - (float)numeratorFloat) >= 0.5)
+        if ((number - truncated) >= 0.5)
         {
-            return numeratorFloat + 1;
+            return truncated + 1;
         }
         else
         {
-            return numeratorFloat;
+            return truncated;
         }
     }
     /* Remove trailing characters. */
@@ -960,7 +960,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
 
         /* Find string length */
         posptr = string1;
-        while (*posptr != (sbyte) 0) posptr++;
+        while (*posptr != 0) posptr++;
         Length = (uint)(posptr - string1);
 
         if (Length > 0)
@@ -968,9 +968,9 @@ unsafe public partial class CodeMeasureApp : IDisposable
             for (; ; )
             {
                 ptr = whitespace;
-                while (*ptr != (sbyte) 0) ptr++;
+                while (*ptr != 0) ptr++;
                 uint whitespaceLength = (uint)(ptr - whitespace);
-                uint Index = (uint)0;
+                uint Index = 0;
                 while (Index < whitespaceLength)
                 {
                     if (*(string1 + Length - 1) == *(whitespace + Index)) break;
@@ -979,9 +979,9 @@ unsafe public partial class CodeMeasureApp : IDisposable
                 // Writing a terminator over the last character shortens the string by one before
                 // the next pass.
                 if (Index < whitespaceLength) /* Then, we removed a trailing character */
-                    *(string1 + Length - 1) = (sbyte)0;
+                    *(string1 + Length - 1) = 0;
                 else return string1;
-                if (*(string1 + Length - 1) != (sbyte)0) break;
+                if (*(string1 + Length - 1) != 0) break;
                 Length--;
                 if (Length <= 0) break;
             }
@@ -996,7 +996,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
         // The filename and the file are released together, and only when a debug file is open.
         if (DebugFile != null)
         {
-            Module1.free((void*)DebugFilename);
+            Module1.free(DebugFilename);
             Module1.fclose(DebugFile);
         }
     }

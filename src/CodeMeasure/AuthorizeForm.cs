@@ -261,7 +261,7 @@ namespace CodeMeasure
             {
                 this.SiteCode.Text = new string(code);
             }
-            Module1.free((void*)code);
+            Module1.free(code);
             int days = app.CRYP_GetLicenseDays();
             this.DaysRemaining.Text = days < 0 ? "unlimited" : days.ToString();
             app.Dispose();

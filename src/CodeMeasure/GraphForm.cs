@@ -666,7 +666,7 @@ if(CryptRV != 0)
       {   //  Begin else
       cma1.SSFilename = cma1.convert_string_to_char(saveSSFileDialog.FileName);
       Status = cma1.WriteSSfile();
-      Module1.free((void*)cma1.SSFilename);
+      Module1.free(cma1.SSFilename);
       cma1.SSFilename = null;
       if(Status == 0)
          {   //  Begin double if
