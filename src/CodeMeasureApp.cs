@@ -246,7 +246,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
     {
         int i, Status;
 
-        CLOC_array = new int[NumVersions, 14];
+        CLOC_array = new int[NumVersions, CLOC_columns.Length];
         NumCompletedVersions = 0;
         for (i = 0; i < NumVersions; i++)
         {
@@ -676,7 +676,7 @@ unsafe public partial class CodeMeasureApp : IDisposable
             Folder = new string(VersionDirList[i]);
             if (Folder.IndexOfAny(new char[] { ',', '"' }) >= 0) Folder = "\"" + Folder.Replace("\"", "\"\"") + "\"";
             Text += i + "," + Folder;
-            for (k = 0; k < 14; k++) Text += "," + CLOC_array[i, k];
+            for (k = 0; k < CLOC_columns.Length; k++) Text += "," + CLOC_array[i, k];
             Text += "\n";
         }
         return WriteTextFile(SSFilename, Text, 23, 25);
